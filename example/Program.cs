@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using BepInEx;
 using BepInEx.Bootstrap;
-using RobloxSkinPack;
 using RoR2;
 using UnityEngine;
 

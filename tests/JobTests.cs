@@ -51,9 +51,13 @@ namespace RobloxSkinPack.Tests
             return BodyCatalog.GetBodySkins(BodyCatalog.FindBodyIndex(body));
         }
 
+        /// <summary>The body's renderers[i] as the jobs count them: for the Paladin, its CharacterModel's renderer infos.</summary>
         private static Renderer[] Renderers(string body)
         {
-            return BodyCatalog.FindBodyPrefab(body).GetComponent<ModelLocator>().modelTransform.gameObject.GetComponentsInChildren<Renderer>(true);
+            GameObject model = BodyCatalog.FindBodyPrefab(body).GetComponent<ModelLocator>().modelTransform.gameObject;
+            return body == "RobPaladinBody"
+                ? model.GetComponent<CharacterModel>().baseRendererInfos.Select(info => info.renderer).ToArray()
+                : model.GetComponentsInChildren<Renderer>(true);
         }
 
         /// <summary>
@@ -145,9 +149,6 @@ namespace RobloxSkinPack.Tests
             Assert.Equal(new[] { ("matBanditDefault", bandit[3]), ("matBanditDefault", bandit[4]) },
                 Skins("BanditReloadedBody")[2].rendererInfos.Select(r => (r.defaultMaterial.name, r.renderer)));
 
-            // The Paladin's renderers are its CharacterModel's renderer infos.
-            Renderer paladinRenderer = BodyCatalog.FindBodyPrefab("RobPaladinBody").GetComponent<ModelLocator>().modelTransform.gameObject.GetComponent<CharacterModel>().baseRendererInfos[1].renderer;
-            Assert.Same(paladinRenderer, Renderers("RobPaladinBody")[1]);
             AssertAdded("RobPaladinBody", 4,
                 ("PaladinDefaultSkin", 0, "Roblox Default", new[] { ("DefaultPaladinRoblox", 1) }),
                 ("PaladinLunarSkin", 1, "Roblox Lunar", new[] { ("LunarPaladinRoblox", 1) }),
