@@ -51,10 +51,15 @@ namespace RobloxSkinPack.Tests
             return BodyCatalog.GetBodySkins(BodyCatalog.FindBodyIndex(body));
         }
 
+        private static GameObject Model(string body)
+        {
+            return BodyCatalog.FindBodyPrefab(body).GetComponent<ModelLocator>().modelTransform.gameObject;
+        }
+
         /// <summary>The body's renderers[i] as the jobs count them: for the Paladin, its CharacterModel's renderer infos.</summary>
         private static Renderer[] Renderers(string body)
         {
-            GameObject model = BodyCatalog.FindBodyPrefab(body).GetComponent<ModelLocator>().modelTransform.gameObject;
+            GameObject model = Model(body);
             return body == "RobPaladinBody"
                 ? model.GetComponent<CharacterModel>().baseRendererInfos.Select(info => info.renderer).ToArray()
                 : model.GetComponentsInChildren<Renderer>(true);
@@ -67,7 +72,7 @@ namespace RobloxSkinPack.Tests
         private static void AssertAdded(string body, int ownSkins, params (string name, int baseSkin, string displayName, (string mesh, int renderer)[] meshes)[] added)
         {
             SkinDef[] skins = Skins(body);
-            Assert.Same(skins, BodyCatalog.FindBodyPrefab(body).GetComponent<ModelLocator>().modelTransform.gameObject.GetComponent<ModelSkinController>().skins);
+            Assert.Same(skins, Model(body).GetComponent<ModelSkinController>().skins);
             Assert.Equal(added.Select(a => a.name), skins.Skip(ownSkins).Select(s => s.name));
             Renderer[] renderers = Renderers(body);
             for (int i = 0; i < added.Length; i++)
