@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Security;
-using System.Security.Permissions;
 using System.Reflection;
 using BepInEx;
 using BepInEx.Bootstrap;
